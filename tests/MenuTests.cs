@@ -137,10 +137,12 @@ public class MenuTests
         Assert.Contains(GUI.Draws, d => d.Item2 is Texture2D && d.Item1.width == 60);
     }
 
-    // A nod must pass 5 degrees; drifting over 10 degrees sideways starts over from there.
+    // A nod must pass 5 degrees, also from a pose looking down; drifting over 10 degrees
+    // sideways starts over from there.
     [Theory]
     [InlineData("Default", new float[] { 0, 8, 5, 8 })]
     [InlineData("Down", new float[] { 0, 8, 5.5f, 8 })]
+    [InlineData("Down", new float[] { 10, 8, 16, 8 })]
     [InlineData("Default", new float[] { 0, 20, 4, 31, 7, 25 })]
     public void NodRules(string stage, float[] poses)
     {
