@@ -15,8 +15,8 @@ namespace UnityEngine
     // The stand-in's own player loop, called by the host.
     public static class Host
     {
-        public static List<GameObject> Objects = new List<GameObject>();
-        public static List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
+        internal static List<GameObject> Objects = new List<GameObject>();
+        internal static List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
         static List<IEnumerator> EndOfFrame = new List<IEnumerator>();
 
         public static void Clear()
