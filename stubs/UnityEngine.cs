@@ -40,9 +40,9 @@ namespace UnityEngine
                     Call(b, "Start");
                 }
             }
+            GUI.Draws.Clear();
             foreach (var method in new[] { "Update", "OnGUI" })
             {
-                GUI.Draws.Clear();
                 foreach (var b in Behaviours.ToArray())
                 {
                     if (b.Started && b.gameObject.activeInHierarchy)
