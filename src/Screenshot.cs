@@ -40,7 +40,8 @@ public class Screenshot : MonoBehaviour {
     {
         //다 렌더링 할때까지 기다림
         yield return new WaitForEndOfFrame();
-        screenCap.ReadPixels(new Rect(198, 98, 298, 198), 0, 0);
+        // ReadPixels counts rows from the bottom of the screen, OnGUI from the top.
+        screenCap.ReadPixels(new Rect(198, Screen.height - 302, 298, 198), 0, 0);
         screenCap.Apply();
 
         byte[] data = screenCap.EncodeToPNG();

@@ -26,6 +26,8 @@ public class SelectionManager : MonoBehaviour
 
     //Keep track of the currentSelection
     private Transform SelectionTransform;
+    //The material it had before the highlight
+    private Material SavedMaterial;
     public RaycastHit hit;
     
     //Keep track of where we hit
@@ -210,7 +212,8 @@ public class SelectionManager : MonoBehaviour
         var selectionRenderer = selection.GetComponent<Renderer>();
         if(selectionRenderer != null)
         {
-            //Change to red
+            //Save its material, then change to red
+            SavedMaterial = selectionRenderer.material;
             selectionRenderer.material = SelectedMaterial;
         }
         //Save the renderer
@@ -226,8 +229,9 @@ public class SelectionManager : MonoBehaviour
         {
             //Load in the renderer of the hit
             var selectionRenderer = SelectionTransform.GetComponent<Renderer>();
-            //Change to normal material
-            selectionRenderer.material = DeselectedMaterial;
+            //Give back the material it had, unless a button recoloured it since
+            if (selectionRenderer.material == SelectedMaterial)
+                selectionRenderer.material = SavedMaterial;
             //Erase the saved renderer
             SelectionTransform = null;
         }

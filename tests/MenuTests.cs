@@ -130,7 +130,7 @@ public class MenuTests
         Assert.Equal((300, 200), (image.Width, image.Height));
         foreach (var (x, y) in new[] { (0, 0), (297, 197), (100, 150) })
         {
-            int screen = ((98 + y) * Screen.width + 198 + x) * 3, png = ((199 - y) * 300 + x) * 3;
+            int screen = ((Screen.height - 302 + y) * Screen.width + 198 + x) * 3, png = ((199 - y) * 300 + x) * 3;
             Assert.Equal(Screen.Pixels.Skip(screen).Take(3), image.Data.Skip(png).Take(3));
         }
         Look(0, 0);
