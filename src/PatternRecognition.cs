@@ -134,7 +134,7 @@ public class PatternRecognition : MonoBehaviour
         // about 360.
         if (EdgePointY < 340)
         {
-            if ((GetYrotation() - EdgePointY) - (-GetXrotation()) - EdgePointX < 0 || (GetYrotation() - EdgePointY) - (-GetXrotation()) - EdgePointX > 20)
+            if ((GetYrotation() - EdgePointY) + GetXrotation() - EdgePointX < 0 || (GetYrotation() - EdgePointY) + GetXrotation() - EdgePointX > 20)
             {
                 ResetMovement();
                 return false;
