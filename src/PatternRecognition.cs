@@ -217,22 +217,20 @@ public class PatternRecognition : MonoBehaviour
     public void OpenMenu()
     {
         //Get the position forward of the camera and place the menu there
-        Vector3 pos = Menu.gameObject.transform.position;
         // Places the menu one unit in front of the camera along its view direction.
-        pos = VRCamera.transform.position + (VRCamera.transform.rotation * Vector3.forward);
-        Menu.gameObject.transform.position = pos;
-        Menu.gameObject.transform.LookAt(VRCamera.transform.position);
+        Menu.transform.position = VRCamera.transform.position + (VRCamera.transform.rotation * Vector3.forward);
+        Menu.transform.LookAt(VRCamera.transform.position);
         // LookAt points the menu's forward axis at the camera, so it is turned 180 degrees to face
         // the viewer instead.
-        Menu.gameObject.transform.Rotate(0f, 180.0f, 0f);
+        Menu.transform.Rotate(0f, 180.0f, 0f);
         Counter = 0;
-        Menu.gameObject.SetActive(true);
+        Menu.SetActive(true);
     }
 
     public void CloseMenu()
     {
         ResetMovement();
-        Menu.gameObject.SetActive(false);
+        Menu.SetActive(false);
     }
 
 }
