@@ -56,7 +56,7 @@ public class SelectionManager : MonoBehaviour
     public Material PurpleMaterial;
 
     //This is the selected object
-    private ColorChanger GO;
+    private ColorChanger SelectedColorChanger;
 
     private GameObject SelectedObj;
     private Fast_Movement_Pattern FMPscript;
@@ -104,11 +104,11 @@ public class SelectionManager : MonoBehaviour
         var ray = VRCamera.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0f));
         if(Physics.Raycast(ray, out hit)) 
         {
-            // While the gesture is locked, GO keeps the object gazed at before, so a menu button
-            // recolours that object and not the button.
+            // While the gesture is locked, SelectedColorChanger keeps the object gazed at before, so
+            // a menu button recolours that object and not the button.
             if (PatternScript.IsLocked == false)
             {
-                GO = hit.collider.GetComponent<ColorChanger>();
+                SelectedColorChanger = hit.collider.GetComponent<ColorChanger>();
             }
 
 
@@ -124,11 +124,11 @@ public class SelectionManager : MonoBehaviour
             }
             else if (hit.collider.name == "Button0")
             {
-                if (GO != null)
+                if (SelectedColorChanger != null)
                 {
                     // The number picks the material in ColorChanger; 4 is the default, 0 to 3 are
                     // green, yellow, blue and purple.
-                    GO.ChangeMaterial(hit.collider.GetComponent<Renderer>(), 4); //Default;
+                    SelectedColorChanger.ChangeMaterial(hit.collider.GetComponent<Renderer>(), 4); //Default;
                 }
                 PatternScript.CloseMenu();
             }
@@ -146,9 +146,9 @@ public class SelectionManager : MonoBehaviour
             }
             else if (hit.collider.name == "Button1")
             {
-                if (GO != null)
+                if (SelectedColorChanger != null)
                 {
-                    GO.ChangeMaterial(hit.collider.GetComponent<Renderer>(), 0); //Green
+                    SelectedColorChanger.ChangeMaterial(hit.collider.GetComponent<Renderer>(), 0); //Green
                 }
                 MusicSource.clip = MusicClip1;
                 MusicSource.Play();
@@ -156,9 +156,9 @@ public class SelectionManager : MonoBehaviour
             }
             else if (hit.collider.name == "Button3")
             {
-                if (GO != null)
+                if (SelectedColorChanger != null)
                 {
-                    GO.ChangeMaterial(hit.collider.GetComponent<Renderer>(), 1); //Yellow
+                    SelectedColorChanger.ChangeMaterial(hit.collider.GetComponent<Renderer>(), 1); //Yellow
                 }
                 MusicSource.clip = MusicClip2;
                 MusicSource.Play();
@@ -166,9 +166,9 @@ public class SelectionManager : MonoBehaviour
             }
             else if (hit.collider.name == "Button5")
             {
-                if (GO != null)
+                if (SelectedColorChanger != null)
                 {
-                    GO.ChangeMaterial(hit.collider.GetComponent<Renderer>(), 2); //Blue
+                    SelectedColorChanger.ChangeMaterial(hit.collider.GetComponent<Renderer>(), 2); //Blue
                 }
                 MusicSource.clip = MusicClip3;
                 MusicSource.Play();
@@ -176,9 +176,9 @@ public class SelectionManager : MonoBehaviour
             }
             else if (hit.collider.name == "Button7")
             {
-                if (GO != null)
+                if (SelectedColorChanger != null)
                 {
-                    GO.ChangeMaterial(hit.collider.GetComponent<Renderer>(), 3); //Purple
+                    SelectedColorChanger.ChangeMaterial(hit.collider.GetComponent<Renderer>(), 3); //Purple
                 }
                 MusicSource.clip = MusicClip4;
                 MusicSource.Play();
