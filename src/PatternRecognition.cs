@@ -33,7 +33,7 @@ public class PatternRecognition : MonoBehaviour
     private int Counter = 0;
 
     //For camera movement
-    private GameObject SelectedObj;
+    private GameObject CameraObject;
     private Fast_Movement_Pattern FMPscript;
 
     //For setting colors on selected objects
@@ -54,8 +54,8 @@ public class PatternRecognition : MonoBehaviour
         CloseMenu();
 
         //Initialize Movement Controls
-        SelectedObj = GameObject.Find("VRDisplayTracked");
-        FMPscript = SelectedObj.GetComponent<Fast_Movement_Pattern>();
+        CameraObject = GameObject.Find("VRDisplayTracked");
+        FMPscript = CameraObject.GetComponent<Fast_Movement_Pattern>();
 
         //Initialize Color Changer
         ColorChangerObj = GameObject.Find("Cube"); 
